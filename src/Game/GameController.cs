@@ -1,5 +1,3 @@
-using Firebase;
-using Firebase.Analytics;
 using NeonPlay;
 using System.Collections;
 using UnityEngine;
@@ -216,9 +214,14 @@ namespace Game
                 scoreMultiplier++;
                 scoreController.AnimateMultiplier(true);
             }
+            else if (scoreMultiplier > 1)
+            {
+                // Lowering stops at 1, which shows no trail.
+                scoreMultiplier--;
+                scoreController.AnimateMultiplier(false);
+            }
 
-            // The cap is also applied when increase is false, so this call just refreshes the
-            // display.
+            // The cap is applied either way, then the display and the trail follow the multiplier.
             if (scoreMultiplier > maxMultiplier)
             {
                 scoreMultiplier = maxMultiplier;

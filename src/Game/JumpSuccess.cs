@@ -1,0 +1,11 @@
+namespace Game
+{
+    public enum JumpSuccess
+    {
+        perfect,
+        good,
+        Ok,
+        under,
+        over
+    }
+}
