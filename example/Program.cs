@@ -53,7 +53,12 @@ public static class Program
     {
         var screen = new StringBuilder();
         screen.AppendLine($"--- {Time.time:F2} s, {scene.manager.GameState}");
-        screen.AppendLine($"car x {scene.car.transform.position.x:F1}  speed {Speed.GetValue(scene.car):F2}  camera x {scene.camera.transform.position.x:F1}");
+        var car = $"car x {scene.car.transform.position.x:F1}  speed {Speed.GetValue(scene.car):F2}";
+        if (scene.car.inJump)
+            car += $"  in the air, turned {scene.car.carModel.transform.rotation.eulerAngles}";
+        foreach (var trail in scene.car.carModel.GetComponentsInChildren<TrailRenderer>())
+            car += "  trail " + trail.name.Replace("(Clone)", "");
+        screen.AppendLine($"{car}  camera x {scene.camera.transform.position.x:F1} z {scene.camera.transform.position.z:F1}");
         if (scene.speedometer.transform.localScale == Vector3.zero)
             screen.AppendLine("dial hidden");
         else
@@ -67,7 +72,7 @@ public static class Program
             var brackets = tutorial.GetComponentsInChildren<RectTransform>().Where(t => t.name.EndsWith("Bracket") && t.name != "MiddleBracket").Select(t => t.position.x).ToList();
             if (brackets.Count > 0)
                 screen.AppendLine("     " + new string(scene.dial.Select(d => brackets.Contains(d.rectTransform.position.x) ? '|' : ' ').ToArray()) + " (tutorial brackets)");
-            foreach (var text in tutorial.GetComponentsInChildren<UnityEngine.UI.Text>())
+            foreach (var text in tutorial.GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => !string.IsNullOrEmpty(t.text)))
                 screen.AppendLine("tutorial: " + text.text);
         }
         screen.AppendLine(scene.score.gameObject.activeSelf ? $"score {scene.score.text}  {scene.multiplier.text}" : "score hidden");
