@@ -29,7 +29,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && o.Alive;
         public override bool Equals(object other) => other is Object o ? this == o : other is null && !Alive;
         public override int GetHashCode() => id;
-        public override string ToString() => name;
 
         /// <summary>Clones a GameObject with its children and components; references inside the original point at the clone's counterparts.</summary>
         public static T Instantiate<T>(T original) where T : Object => (T)(Object)Engine.Clone((GameObject)(Object)original, null);
@@ -130,7 +129,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag => gameObject.tag;
         internal override bool Alive => !destroyed && gameObject.Alive;
 
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
