@@ -32,6 +32,9 @@ public class JobTests
         var s = Play.Start();
         Assert.Equal(("0", "@1", true, Vector3.one), (s.score.text, s.multiplier.text, s.score.gameObject.activeSelf, s.speedometer.transform.localScale));
         Assert.Equal("......ssSPPPSss......", Play.Dial(s)); // target 0.48: segment 10
+        s.roads.activeJumps[0].speedoTarget = 1; // a ramp at the top of the dial
+        s.controller.UpdateSweetSpots();
+        Assert.Equal("................ssSPP", Play.Dial(s));
     }
 
     [Fact]
@@ -226,9 +229,14 @@ public class JobTests
         var text = tutorial.GetChild(0).GetComponent<UnityEngine.UI.Text>();
         Transform left = tutorial.GetChild(1), right = tutorial.GetChild(2);
         Assert.Equal(("Tap and hold to speed up!", false), (text.text, left.gameObject.activeSelf));
+        s.roads.activeJumps[0].speedoTarget = 1; // the sweet band reaching the top segment
+        s.controller.UpdateSweetSpots();
         Engine.ScreenHeld = true;
         s.Run(2);
         Assert.Equal(("Go fast to score points!", true, s.dial[20].transform.position), (text.text, left.gameObject.activeSelf, right.position));
+        Assert.Equal(right.position, left.position); // no segment above the band
+        s.roads.activeJumps[0].speedoTarget = 0.5f;
+        s.controller.UpdateSweetSpots();
         s.Run(5.5f); // at full speed, five seconds on
         Assert.Equal("Take off in the jump zone to jump!", text.text);
         int low = s.dial.FindIndex(d => d.color == Scene.Sweet), high = s.dial.FindLastIndex(d => d.color == Scene.Sweet);

@@ -38,6 +38,8 @@ namespace Game
         public void Reset()
         {
             inExplosion = false;
+            // A previous crash's pending call must not clear the next crash's flag early.
+            CancelInvoke("SetInExplosionFalse");
             timeOfLastCrash = 0;
             // The parent car's collider and this body's collider take turns: the car collides
             // while driving, this one while wrecked.

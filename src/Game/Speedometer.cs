@@ -67,7 +67,7 @@ namespace Game
             perfectSpot = perfectTarget;
 
             for (int i = 0; i < startSpot + 1; i++) {
-                backGroundSegments[i].color = Color.Lerp(defaultLowerColourStart, defaultLowerColourEnd, (float)i / startSpot);
+                backGroundSegments[i].color = Color.Lerp(defaultLowerColourStart, defaultLowerColourEnd, (float)i / Mathf.Max(startSpot, 1));
             }
 
             for (int i = endSpot; i < backGroundSegments.Count; i++) {
@@ -92,8 +92,8 @@ namespace Game
                 // perfectSize n colours n-1 segments either side of the centre. For example, 3
                 // covers target-2..target+2, matching the strict test in TestJumpSuccess.
                 for (int i = 1; i < perfectSize; i++) {
-                    dialSegments[perfectSpot + i].color = perfectColour;
-                    dialSegments[perfectSpot - i].color = perfectColour;
+                    dialSegments[Mathf.Clamp(perfectSpot + i, 0, segmentCount)].color = perfectColour;
+                    dialSegments[Mathf.Clamp(perfectSpot - i, 0, segmentCount)].color = perfectColour;
                 }
             }
 
@@ -142,7 +142,7 @@ namespace Game
                 if (upper) {
                     return dialSegments[dialSegments.Count - 1].rectTransform.position;
                 } else {
-                    return dialSegments[endSpot + 1].rectTransform.position;
+                    return dialSegments[Mathf.Min(endSpot + 1, segmentCount)].rectTransform.position;
                 }
             }
         }

@@ -111,6 +111,8 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0, 1);
         // Rounds halves to even, as the engine does.
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static int Min(int a, int b) => Math.Min(a, b);
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0;
 

@@ -171,6 +171,8 @@ namespace UnityEngine
 
         /// <summary>Calls the method by name after the delay, on scaled time.</summary>
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
+
+        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.behaviour == this && i.method == methodName);
     }
 
     public class Transform : Component
