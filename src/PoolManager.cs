@@ -62,7 +62,7 @@ public class PoolManager : MonoBehaviour
         if (!poolDictionary.ContainsKey(poolKey)) {
             poolDictionary.Add(poolKey, new List<poolObjectInstance>());
             for (int i = 0; i < poolSize; i++) {
-                poolObjectInstance instance = new poolObjectInstance((GameObject)Instantiate(prefab, parent));
+                poolObjectInstance instance = new poolObjectInstance(Instantiate(prefab, parent));
                 instance.Create();
                 poolDictionary[poolKey].Add(instance);
             }

@@ -49,7 +49,7 @@ namespace Game
             // the +0.5 keeps the car moving at zero speed. Example: speed 0.5 gives 0.75, plus 0.5
             // is 1.25 times carSpeedScaleFactor per second.
             float speedFactor = t * (2 - t);
-            transform.position += Vector3.right * Time.deltaTime * ((speedFactor + 0.5f)) * carSpeedScaleFactor;
+            transform.position += Vector3.right * Time.deltaTime * (speedFactor + 0.5f) * carSpeedScaleFactor;
 
             // During a jump the coroutine owns the model's rotation and height, so ground
             // alignment is skipped.
@@ -410,7 +410,7 @@ namespace Game
                     carModel.transform.rotation = Quaternion.Euler(0, 0, rotation);
                     lerp = (lerp * 2) - 1;
 
-                    if ((lerp < -0.6f))
+                    if (lerp < -0.6f)
                     {
                         Time.timeScale = 1;
                     }
@@ -464,9 +464,8 @@ namespace Game
                 inJump = false;
                 SetTrail(1);
                 PlayExplodeSound();
-                // Dividing by 1 changes nothing; the speed passed on is the stored car speed, not
-                // the slowed copy used in the air.
-                carExplode.DoExplode(speed * carSpeedScaleFactor / 1);
+                // The speed passed on is the stored car speed, not the slowed copy used in the air.
+                carExplode.DoExplode(speed * carSpeedScaleFactor);
                 gameController.ResetGame();
                 // Set after ResetGame so the camera sees the crash state for its overshoot view.
                 crashedOver = true;
@@ -479,11 +478,11 @@ namespace Game
                 // A floor of 0.15 keeps even a slow undershoot wreck from being pushed too weakly.
                 if (speed < 0.15f)
                 {
-                    carExplode.DoExplodeDown((0.15f * carSpeedScaleFactor) / 1);
+                    carExplode.DoExplodeDown(0.15f * carSpeedScaleFactor);
                 }
                 else
                 {
-                    carExplode.DoExplodeDown((speed * carSpeedScaleFactor) / 1);
+                    carExplode.DoExplodeDown(speed * carSpeedScaleFactor);
                 }
 
                 gameController.ResetGame();

@@ -87,7 +87,7 @@ namespace Game
             boxCollider.enabled = true;
             // The blast comes from behind and below the car (x-4, y-3), throwing it forward and
             // up; the extra forward force scales with speed.
-            rBody.AddExplosionForce((300) + fRand, new Vector3(myPosition.x - 4, myPosition.y - 3 + fRand, myPosition.z + fRand), 20 + fRand);
+            rBody.AddExplosionForce(300 + fRand, new Vector3(myPosition.x - 4, myPosition.y - 3 + fRand, myPosition.z + fRand), 20 + fRand);
             rBody.AddForce(Vector3.right * carSpeed * 30);
             explosionVFX.transform.position = new Vector3(transform.position.x, 0.5f, transform.position.z);
             // Turning the effects off and on again restarts their playback when they are already
@@ -109,7 +109,7 @@ namespace Game
             rBody.isKinematic = false;
             rBody.useGravity = true;
             boxCollider.enabled = true;
-            rBody.AddExplosionForce((300) + fRand, new Vector3(myPosition.x - 4, myPosition.y - 3 + fRand, myPosition.z), 20 + fRand);
+            rBody.AddExplosionForce(300 + fRand, new Vector3(myPosition.x - 4, myPosition.y - 3 + fRand, myPosition.z), 20 + fRand);
             rBody.AddForce(Vector3.right * carSpeed * 50);
             rBody.AddForce(Vector3.down * carSpeed * 30);
         }

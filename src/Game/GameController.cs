@@ -278,7 +278,7 @@ namespace Game
 
             // Shifts at most once every 20 seconds, so reset triggers close together do not move
             // the world twice.
-            if ((Time.time > lastReset + 20))
+            if (Time.time > lastReset + 20)
             {
                 car.carExplode.inExplosion = false;
                 yield return new WaitForEndOfFrame();

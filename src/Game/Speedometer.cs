@@ -46,11 +46,11 @@ namespace Game
                 if (playerPos < startSpot) {
                     playerPos = startSpot;
                     playerMarker.position = dialSegments[playerPos].rectTransform.position;
-                    gameController.RigCarSpeed((float)playerPos / (float)segmentCount);
+                    gameController.RigCarSpeed((float)playerPos / segmentCount);
                 } else if (playerPos > endSpot) {
                     playerPos = endSpot;
                     playerMarker.position = dialSegments[playerPos].rectTransform.position;
-                    gameController.RigCarSpeed((float)playerPos / (float)segmentCount);
+                    gameController.RigCarSpeed((float)playerPos / segmentCount);
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace Game
             }
 
             for (int i = endSpot; i < backGroundSegments.Count; i++) {
-                backGroundSegments[i].color = Color.Lerp(defaultUpperColourStart, defaultUpperColourEnd, (float)(i - endSpot) / (backGroundSegments.Count - (endSpot)));
+                backGroundSegments[i].color = Color.Lerp(defaultUpperColourStart, defaultUpperColourEnd, (float)(i - endSpot) / (backGroundSegments.Count - endSpot));
             }
 
             for (int i = 0; i < dialSegments.Count; i++) {
