@@ -44,11 +44,10 @@ namespace Game
 
         public void UpdateCarPosition()
         {
-            float t = speed;
-            // Eases speed with t*(2-t), so the 0..1 speed rises fast early and flattens near 1;
+            // Eases the 0..1 speed with speed*(2-speed), so it rises fast early and flattens near 1;
             // the +0.5 keeps the car moving at zero speed. Example: speed 0.5 gives 0.75, plus 0.5
             // is 1.25 times carSpeedScaleFactor per second.
-            float speedFactor = t * (2 - t);
+            float speedFactor = speed * (2 - speed);
             transform.position += Vector3.right * Time.deltaTime * (speedFactor + 0.5f) * carSpeedScaleFactor;
 
             // During a jump the coroutine owns the model's rotation and height, so ground

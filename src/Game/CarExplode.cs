@@ -18,11 +18,11 @@ namespace Game
 
         public bool endGameReached;
         public bool inExplosion;
-        private float timeOfLastCrash;
+        private float timeSinceLastCrash;
 
         private void Awake()
         {
-            timeOfLastCrash = 0;
+            timeSinceLastCrash = 0;
             inExplosion = false;
             rBody = GetComponent<Rigidbody>();
             boxCollider = GetComponent<BoxCollider>();
@@ -40,7 +40,7 @@ namespace Game
             inExplosion = false;
             // A previous crash's pending call must not clear the next crash's flag early.
             CancelInvoke("SetInExplosionFalse");
-            timeOfLastCrash = 0;
+            timeSinceLastCrash = 0;
             // The parent car's collider and this body's collider take turns: the car collides
             // while driving, this one while wrecked.
             transform.parent.GetComponent<BoxCollider>().enabled = true;
@@ -62,7 +62,7 @@ namespace Game
         private void Update()
         {
             // Counts seconds since the last crash sound, used to space out impact sounds.
-            timeOfLastCrash += Time.deltaTime;
+            timeSinceLastCrash += Time.deltaTime;
             // A fresh random offset every frame jitters the explosion force and origin.
             fRand = Random.Range(RandomRangeMin, RandomRangeMax);
         }
@@ -74,7 +74,7 @@ namespace Game
 
         public void DoExplode(float carSpeed)
         {
-            timeOfLastCrash = 0;
+            timeSinceLastCrash = 0;
             inExplosion = true;
             // Collision sounds only play for 3 seconds after an overshoot explosion. DoExplodeDown
             // sets no such timeout.
@@ -102,7 +102,7 @@ namespace Game
 
         public void DoExplodeDown(float carSpeed)
         {
-            timeOfLastCrash = 0;
+            timeSinceLastCrash = 0;
             inExplosion = true;
             transform.parent.GetComponent<BoxCollider>().enabled = false;
             myPosition = transform.position;
@@ -133,10 +133,10 @@ namespace Game
             if (inExplosion)
             {
                 // Only hard hits (relative speed above 2) at least 0.3s apart make a sound.
-                if (collision.relativeVelocity.magnitude > 2 && timeOfLastCrash > 0.3f)
+                if (collision.relativeVelocity.magnitude > 2 && timeSinceLastCrash > 0.3f)
                 {
                     car.PlayCrashSound();
-                    timeOfLastCrash = 0;
+                    timeSinceLastCrash = 0;
                 }
             }
         }

@@ -149,7 +149,6 @@ namespace Game
 
             if (!car.inJump)
             {
-                float increaseScore = 0;
                 // A result of -1 means the speed is outside the scoring zone; any other value is
                 // passed on to the score display.
                 float speedSweetSpot = speedometer.SpeedIsGreaterThanEndSpot();
@@ -158,8 +157,7 @@ namespace Game
                 {
                     // Score rises with the square of speed, so doubling speed gives four times the
                     // points per second.
-                    increaseScore = Time.deltaTime * speed * speed * scoreScaleFactor * scoreMultiplier;
-                    totalScore += increaseScore;
+                    totalScore += Time.deltaTime * speed * speed * scoreScaleFactor * scoreMultiplier;
                     scoreController.UpdateScore(totalScore, speedSweetSpot, speed);
                 }
                 else
@@ -177,8 +175,8 @@ namespace Game
         {
             // Turns the next jump's 0..1 target into a dial segment. Example: target 0.6 on 20
             // segments gives 12. activeJumps must not be empty here.
-            var min = Mathf.RoundToInt(roadSpawner.activeJumps[0].speedoTarget * speedometer.segmentCount);
-            speedometer.UpdateSweetSpots(min, perfectSize, currentSweetSpot, currentSuperSweetSpot);
+            var perfectTarget = Mathf.RoundToInt(roadSpawner.activeJumps[0].speedoTarget * speedometer.segmentCount);
+            speedometer.UpdateSweetSpots(perfectTarget, perfectSize, currentSweetSpot, currentSuperSweetSpot);
         }
 
         public void ModifySweetRange()

@@ -108,9 +108,7 @@ namespace Game
         public float SpeedIsGreaterThanEndSpot()
         {
             if (playerPos > endSpot) {
-                var remapped = Mathf.InverseLerp(endSpot, segmentCount, playerPos);
-
-                return remapped;
+                return Mathf.InverseLerp(endSpot, segmentCount, playerPos);
             } else {
                 return -1;
             }
